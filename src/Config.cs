@@ -323,11 +323,11 @@ namespace QuickFinder
                         {
                             System.Security.Cryptography.Aes aes = null;
                             SocketCommunicationHelper.EnableKeepAliveMode(toolboxService);
-                            if (SocketCommunicationHelper.IsFeatureSupported(toolboxService, DocuToolbox.Remoting.SocketCommunication.Feature.Encryption, null))
+                            if (SocketCommunicationHelper.IsFeatureSupported(toolboxService, DocuToolbox.Remoting.SocketCommunication.Feature.MODUS_ENCRYPTION, null))
                             {
                                 aes = SocketCommunicationHelper.EnableEncryption(toolboxService);
                             }
-                            is_ocr_supported = SocketCommunicationHelper.IsFeatureSupported(toolboxService, DocuToolbox.Remoting.SocketCommunication.Feature.KofaxKs8000Ocr, aes);
+                            is_ocr_supported = SocketCommunicationHelper.IsFeatureSupported(toolboxService, DocuToolbox.Remoting.SocketCommunication.Feature.OPTICAL_CHARACTER_RECOGNITION, aes);
 
                             var profs = SocketCommunicationHelper.GetQuickFinderProfiles(toolboxService, docuware_berechtigungen, aes);
                             if (profs != null)
@@ -354,7 +354,7 @@ namespace QuickFinder
                 }
 
                 is_ocr_supported &= sync_successfull;
-                MainClass.notifyicon_handler.SetIcon(sync_successfull ? NotifyIconHandler.Icon.Off : NotifyIconHandler.Icon.OnFailed);
+                MainClass.notifyicon_handler.SetIcon(sync_successfull ? NotifyIconHandler.Icon.Normal : NotifyIconHandler.Icon.OnError);
                 Shared_Tools.RunGC();
             }
         }

@@ -234,12 +234,12 @@ namespace QuickFinder
 							if ((guid_match = guid_regex.Match(args[1])).Success == true)
 							{
 								// Aufgabenliste über GUID öffnen
-								profile_items = profile_items.Where(p => ((p.suchmodus == QuickFinder_Suchmodus.Aufgabenliste) && (p.guid == int.Parse(guid_match.Groups[1].Value)))).ToList();
+								profile_items = profile_items.Where(p => ((p.suchmodus == QuickFinder_Suchmodus.aufgabenliste_abfragen) && (p.guid == int.Parse(guid_match.Groups[1].Value)))).ToList();
 							}
 							else
 							{
 								// Aufgabenliste über Profilname öffnen
-								profile_items = profile_items.Where(p => ((p.suchmodus == QuickFinder_Suchmodus.Aufgabenliste) && (p.profilname.Equals((args[1]), StringComparison.InvariantCultureIgnoreCase)))).ToList();
+								profile_items = profile_items.Where(p => ((p.suchmodus == QuickFinder_Suchmodus.aufgabenliste_abfragen) && (p.profilname.Equals((args[1]), StringComparison.InvariantCultureIgnoreCase)))).ToList();
 							}
 
 							if (profile_items.Count() > 0)
@@ -256,7 +256,7 @@ namespace QuickFinder
 					{
 						// Alle Aufgabenlisten öffnen
 						//
-						foreach (QuickFinderProfil profil in Config.quickfinder_profile.Where(p => p.suchmodus == QuickFinder_Suchmodus.Aufgabenliste).OrderBy(p => p.profilname).ToList())
+						foreach (QuickFinderProfil profil in Config.quickfinder_profile.Where(p => p.suchmodus == QuickFinder_Suchmodus.aufgabenliste_abfragen).OrderBy(p => p.profilname).ToList())
 						{
 							ProfilHandler.Run(profil);
 						}
@@ -324,7 +324,7 @@ namespace QuickFinder
 			{
 				// Liste der Profile holen und sortieren
 				List<QuickFinderProfil> main_profile_liste = Config.quickfinder_profile;
-					main_profile_liste = main_profile_liste.Where(p => (p.suchmodus == QuickFinder_Suchmodus.Aufgabenliste)).OrderBy(p => p.profilname).ToList();
+					main_profile_liste = main_profile_liste.Where(p => (p.suchmodus == QuickFinder_Suchmodus.aufgabenliste_abfragen)).OrderBy(p => p.profilname).ToList();
 
 
 
@@ -390,7 +390,7 @@ namespace QuickFinder
 
 			private static void profiluebericht_menuitem_Click(object sender, EventArgs e)
 			{
-				Profiluebersicht profiluebericht = new Profiluebersicht(sender: profiluebersicht_menuitem);
+				Profiluebersicht profiluebericht = new Profiluebersicht(thismenuitem: profiluebersicht_menuitem);
 				profiluebericht.Show();
 			}
 
@@ -398,7 +398,7 @@ namespace QuickFinder
 
 			private static void alle_profile_oeffnen_menuitem_Click(object sender, EventArgs e)
 			{
-				foreach (QuickFinderProfil profil in Config.quickfinder_profile.Where(p => p.suchmodus == QuickFinder_Suchmodus.Aufgabenliste).OrderBy(p => p.profilname).ToList())
+				foreach (QuickFinderProfil profil in Config.quickfinder_profile.Where(p => p.suchmodus == QuickFinder_Suchmodus.aufgabenliste_abfragen).OrderBy(p => p.profilname).ToList())
 				{
 					ProfilHandler.Run(profil);
 				}
@@ -406,12 +406,20 @@ namespace QuickFinder
 
 			private static void alle_profile_oeffnen_menuitem_MouseDown(object sender, MouseEventArgs e)
 			{
+				verknuepfung_ziehen(sender, e, "Alle Aufgabenlisten öffnen", @"-runall");
+			}
+
+			/// <summary>
+			/// Rechte Maustaste: Verknüpfung "name.lnk" auf QuickFinder.exe mit den Argumenten erzeugen und per DragDrop heraus ziehen
+			/// </summary>
+			private static void verknuepfung_ziehen(object sender, MouseEventArgs e, string name, string arguments)
+			{
 				if (e.Button == MouseButtons.Right)
 				{
 					try
 					{
 						ToolStripMenuItem sender_menuitem = (ToolStripMenuItem)sender;
-						string lnk_filename = Config.save_dir + @"\" + "Alle Aufgabenlisten öffnen" + ".lnk";
+						string lnk_filename = Config.save_dir + @"\" + name + ".lnk";
 
 						// Bestehende Datei löschen
 						if (File.Exists(lnk_filename) == true)
@@ -424,9 +432,9 @@ namespace QuickFinder
 						var shell = new IWshRuntimeLibrary.WshShell();
 						var shortcut = (IWshRuntimeLibrary.WshShortcut)shell.CreateShortcut(lnk_filename);
 							shortcut.TargetPath = Shared_Tools.GetProgPath() + @"\QuickFinder.exe";
-							shortcut.Arguments = @"-runall";
+							shortcut.Arguments = arguments;
 							shortcut.WorkingDirectory = Shared_Tools.GetProgPath();
-							shortcut.Description = "Alle Aufgabenlisten öffnen" + ".lnk";
+							shortcut.Description = name + ".lnk";
 							shortcut.Save();
 
 
@@ -444,11 +452,17 @@ namespace QuickFinder
 				ProfilHandler.RunAsync((QuickFinderProfil)((ToolStripMenuItem)sender).Tag);
 			}
 
+			private static void standardprofile_menuitem_MouseDown(object sender, MouseEventArgs e)
+			{
+				QuickFinderProfil profil = (QuickFinderProfil)((ToolStripMenuItem)sender).Tag;
+				verknuepfung_ziehen(sender, e, profil.profilname, @"-run guid:" + profil.guid);
+			}
+
 
 
 			private static void konfiguration_menuitem_Click(object sender, EventArgs e)
 			{
-				Einstellungen einstellungen = new Einstellungen(sender: einstellungen_menuitem);
+				Einstellungen einstellungen = new Einstellungen(menuitem: einstellungen_menuitem);
 				einstellungen.Show();
 			}
 
