@@ -110,7 +110,10 @@ namespace QuickFinder
 							// block is flushed.
 							using (GZipStream gzip_stream = new(memory_stream, CompressionLevel.Optimal, false))
 							{
-								screenshot.Save(gzip_stream, ImageFormat.Tiff);
+								// libgdiplus (Mono) writes TIFF only into a seekable stream, so it is built in memory first.
+								using MemoryStream tiff_stream = new();
+								screenshot.Save(tiff_stream, ImageFormat.Tiff);
+								tiff_stream.WriteTo(gzip_stream);
 							}
 							bytes = memory_stream.ToArray();
 						}

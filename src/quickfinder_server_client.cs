@@ -601,6 +601,9 @@ namespace QuickFinder
 
 			private volatile bool is_disposed;
 
+			// Monos NotifyIcon ist nicht threadsicher: Timer und Synchronisation setzen das Icon über den UI-Thread
+			private readonly SynchronizationContext ui_kontext = SynchronizationContext.Current;
+
         #endregion
 
 
@@ -754,7 +757,8 @@ namespace QuickFinder
                     }
                 }
 
-				notifyicon.Icon = new_icon;
+				if (ui_kontext != null) { ui_kontext.Post(_ => { if (is_disposed == false) { notifyicon.Icon = new_icon; } }, null); }
+				else { notifyicon.Icon = new_icon; }
             }
 
         #endregion

@@ -22,6 +22,15 @@ namespace DocuToolbox.Shared.DataGridViewExtensions
 	{
 		public bool Enabled { get; set; } = true;
 
+		/// <summary>
+		/// Monos DataGridViewButtonCell lehnt Popup ab (Ausnahme); Popup wird daher flach gezeichnet.
+		/// </summary>
+		public new FlatStyle FlatStyle
+		{
+			get => base.FlatStyle;
+			set => base.FlatStyle = (value == FlatStyle.Popup) ? FlatStyle.Flat : value;
+		}
+
 		public override object Clone()
 		{
 			DataGridViewDisableButtonCell cell = (DataGridViewDisableButtonCell)base.Clone();

@@ -157,7 +157,7 @@ namespace Server
 								SocketCommunicationHelper.Senden(socket, aes, (SocketCommunication.Feature)anfrage[1] == SocketCommunication.Feature.MODUS_ENCRYPTION || is_ocr_supported);
 								break;
 							case "EnableEncryption":
-								using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(2048))
+								using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider())
 								{
 									SocketCommunicationHelper.Senden(socket, null, rsa.ToXmlString(false));
 									object[] schluessel = SocketCommunicationHelper.Empfangen(socket, null);
