@@ -40,8 +40,9 @@ namespace QuickFinder.Tests
 			}
 			using (Kind kind = new Kind(beta, alpha, zwischenablage).Start("-runall"))
 			{
+				// each run ends in Mono's error box; Return closes it and -runall goes on
 				kind.Urls(1);
-				Xdotool("search --sync --name ERROR windowfocus key Return");
+				for (int i = 0; i < 20 && kind.Urls(2, 1000).Count < 2; i++) Xdotool("search --name ERROR windowfocus key Return");
 				Assert.Equal(new[] { "vwn=Alpha", "vwn=Beta" }, kind.Urls(2).Select(u => u.Split('&').Single(p => p.StartsWith("vwn="))));
 			}
 		}
@@ -119,14 +120,19 @@ namespace QuickFinder.Tests
 		}
 
 		[Fact]
-		public void J5_right_button_on_all_task_lists_writes_the_runall_shortcut()
+		public void J5_right_button_on_a_task_list_entry_writes_its_shortcut()
 		{
-			string lnk = Config.save_dir + "Alle Aufgabenlisten öffnen.lnk";
-			File.Delete(lnk);
-			Privat(typeof(MainClass), "alle_profile_oeffnen_menuitem_MouseDown", null, new ToolStripMenuItem(), new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0));
-			string[] zeilen = File.ReadAllLines(lnk);
-			Assert.Contains("Arguments=-runall", zeilen);
-			Assert.Contains(zeilen, z => z.StartsWith("TargetPath=") && z.EndsWith("QuickFinder.exe"));
+			string[] Verknuepfung(string handler, string name, object tag)
+			{
+				File.Delete(Config.save_dir + name + ".lnk");
+				Privat(typeof(MainClass), handler, null, new ToolStripMenuItem { Tag = tag }, new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0));
+				return File.ReadAllLines(Config.save_dir + name + ".lnk");
+			}
+
+			string[] alle = Verknuepfung("alle_profile_oeffnen_menuitem_MouseDown", "Alle Aufgabenlisten öffnen", null);
+			Assert.Contains("Arguments=-runall", alle);
+			Assert.Contains(alle, z => z.StartsWith("TargetPath=") && z.EndsWith("QuickFinder.exe"));
+			Assert.Contains("Arguments=-run guid:7", Verknuepfung("standardprofile_menuitem_MouseDown", "Alpha", alpha));
 		}
 	}
 }
