@@ -33,7 +33,7 @@ namespace DocuToolbox.Shared
 			{
 				private readonly IntPtr display = XOpenDisplay(IntPtr.Zero);
 				private readonly byte[] keymap = new byte[32];
-				internal byte[] strg, alt, altgr, shift;
+				internal byte[] strg, alt, altgr, shift, modifier;
 
 				internal Tastatur()
 				{
@@ -42,11 +42,12 @@ namespace DocuToolbox.Shared
 					alt = Keycodes(0xffe9);
 					altgr = Keycodes(0xffea, 0xfe03);
 					shift = Keycodes(0xffe1, 0xffe2);
+					modifier = strg.Concat(alt).Concat(altgr).Concat(shift).ToArray();
 				}
 
 				internal bool Verbunden => display != IntPtr.Zero;
 
-				internal bool IstModifier(int keycode) => strg.Concat(alt).Concat(altgr).Concat(shift).Contains((byte)keycode);
+				internal bool IstModifier(int keycode) => modifier.Contains((byte)keycode);
 
 				internal void Lesen() => XQueryKeymap(display, keymap);
 
