@@ -109,7 +109,7 @@ namespace DocuToolbox.Shared
 				{
 					if (!tastatur.Verbunden) return true;
 					tastatur.Lesen();
-					return !(tastatur.Gedrueckt(tastatur.strg) || tastatur.Gedrueckt(tastatur.alt) || tastatur.Gedrueckt(tastatur.altgr) || tastatur.Gedrueckt(tastatur.shift));
+					return !tastatur.Gedrueckt(tastatur.modifier);
 				}
 			}
 
