@@ -10,6 +10,7 @@ using static QuickFinder.Tests.Umgebung;
 
 namespace QuickFinder.Tests
 {
+	[Collection("Umgebung")]
 	public class DialogTests
 	{
 		public DialogTests() => Init();

@@ -11,6 +11,7 @@ using static QuickFinder.Tests.Umgebung;
 
 namespace QuickFinder.Tests
 {
+	[Collection("Umgebung")]
 	public class ProfilTests
 	{
 		private static readonly QuickFinderProfil alpha = Profil(7, "Alpha", QuickFinder_Suchmodus.aufgabenliste_abfragen, Logische_Verknuepfung.AND, Z("F", "x"));
@@ -90,7 +91,7 @@ namespace QuickFinder.Tests
 			zwischenablage.hotkey = new Hotkey { aktiv = true, scancode = 33, mod_strg = true, mod_alt = true };
 			using Kind kind = new Kind(alpha, zwischenablage).Start();
 			Thread.Sleep(5000);
-			var xclip = Starten("xclip", "-selection clipboard", stdin: true);
+			var xclip = Starten("xclip", "-quiet -selection clipboard", stdin: true);
 			xclip.StandardInput.Write("RE-4711");
 			xclip.StandardInput.Close();
 

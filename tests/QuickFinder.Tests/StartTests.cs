@@ -7,6 +7,7 @@ using Xunit;
 
 namespace QuickFinder.Tests
 {
+	[Collection("Umgebung")]
 	public class StartTests
 	{
 		public StartTests() => Umgebung.Init();

@@ -9,6 +9,7 @@ using Xunit;
 
 namespace QuickFinder.Tests
 {
+	[Collection("Umgebung")]
 	public class SyncTests
 	{
 		public SyncTests()

@@ -28,7 +28,6 @@ namespace QuickFinder.Tests
 
 		static Umgebung()
 		{
-			AppDomain.CurrentDomain.ProcessExit += (s, e) => prozesse.ForEach(p => { try { p.Kill(); } catch (Exception) { } });
 			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", wurzel);
 			Environment.SetEnvironmentVariable("QUICKFINDER_DNS_SERVER", Dns());
 			// as MainClass.Main does before Config is used
@@ -53,6 +52,18 @@ namespace QuickFinder.Tests
 				Process p = Process.Start(psi);
 				prozesse.Add(p);
 				return p;
+			}
+
+			/// <summary>
+			/// Ends every process the tests started and removes the temp folder.
+			/// </summary>
+			internal static void Beenden()
+			{
+				foreach (Process p in prozesse)
+				{
+					try { if (!p.HasExited) p.Kill(); p.WaitForExit(10000); } catch (Exception) { }
+				}
+				if (Directory.Exists(wurzel)) Directory.Delete(wurzel, true);
 			}
 
 			internal static int FreierPort()
@@ -168,6 +179,19 @@ namespace QuickFinder.Tests
 			}
 
 		#endregion
+	}
+
+
+
+	/// <summary>
+	/// All test classes share one collection; when it is done, what Umgebung started ends.
+	/// </summary>
+	[CollectionDefinition("Umgebung")]
+	public class UmgebungCollection : ICollectionFixture<UmgebungAufraeumen> { }
+
+	public class UmgebungAufraeumen : IDisposable
+	{
+		public void Dispose() => Umgebung.Beenden();
 	}
 
 
