@@ -272,8 +272,8 @@ namespace QuickFinder
                 if (this.profil.suchmodus != QuickFinder_Suchmodus.aufgabenliste_abfragen)
                 {
                     // Placeholders are filled after GetQuery has built the clauses, so the term
-                    // goes in exactly as read.
-                    query = query.Replace("[SUCHBEGRIFF]", suchbegriff);
+                    // is escaped here as GetQuery escapes a value.
+                    query = query.Replace("[SUCHBEGRIFF]", EscapeSearchString(suchbegriff, true));
                 }
 
                 UrlParam.Query = query;

@@ -101,6 +101,13 @@ namespace QuickFinder.Tests
 			Xdotool("keydown ctrl keydown alt keydown f sleep 0.3 keyup f keyup alt keyup ctrl");
 			Assert.Contains("vwn=Zwischenablage&", kind.Urls().Single());
 			Assert.Contains("&q=([NR] LIKE \"*RE-4711*\") OR ([NOTIZ] LIKE \"*Re RE-4711*\")&", kind.Urls().Single());
+
+			// the term in a fixed value's [SUCHBEGRIFF] is escaped like the value
+			xclip = Starten("xclip", "-quiet -selection clipboard", stdin: true);
+			xclip.StandardInput.Write("Meier \"GmbH\" (Nord)");
+			xclip.StandardInput.Close();
+			Xdotool("keydown ctrl keydown alt keydown f sleep 0.3 keyup f keyup alt keyup ctrl");
+			Assert.Contains("([NOTIZ] LIKE \"*Re Meier \\\"GmbH\\\" \\(Nord\\)*\")&", kind.Urls(2)[1]);
 		}
 
 		[Fact]
