@@ -53,7 +53,7 @@ namespace QuickFinder
 					{
 						gr.CopyFromScreen(SystemInformation.VirtualScreen.X, SystemInformation.VirtualScreen.Y, 0, 0, m.Size);
 						gr.PageUnit = GraphicsUnit.Pixel;
-						var o = new DesktopOCR(m, gr)
+						using var o = new DesktopOCR(m, gr)
 						{
 							StartPosition = FormStartPosition.Manual,
 							Location = new(SystemInformation.VirtualScreen.X, SystemInformation.VirtualScreen.Y),

@@ -71,7 +71,7 @@ namespace QuickFinder
 
 		internal static string getText()
 		{
-			Eingabeaufforderung ef = new();
+			using Eingabeaufforderung ef = new();
 			ef.ShowDialog();
 			// Null if the window was closed without searching.
 			return ef.suchtext;
