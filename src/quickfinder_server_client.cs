@@ -601,6 +601,9 @@ namespace QuickFinder
 
 			private volatile bool is_disposed;
 
+			// Tastendruck (UI-Thread), Synchronisation und Timer ändern Icon und Modifier nur unter dieser Sperre
+			private readonly object sperre = new object();
+
 			// Monos NotifyIcon ist nicht threadsicher: Timer und Synchronisation setzen das Icon über den UI-Thread
 			private readonly SynchronizationContext ui_kontext = SynchronizationContext.Current;
 
@@ -659,8 +662,11 @@ namespace QuickFinder
 			internal void SetIcon(Icon icon)
 			{
 				if (is_disposed == true) { return; }
-				this.icon = icon;
-				UpdateIcon();
+				lock (sperre)
+				{
+					this.icon = icon;
+					UpdateIcon();
+				}
 			}
 
 
@@ -668,9 +674,12 @@ namespace QuickFinder
 			internal void SetModifier(Modifier modifier)
 			{
 				if (is_disposed == true) { return; }
-				this.modifier = modifier;
-				timer_modifier_timespan = timer_stopwatch.ElapsedMilliseconds;
-				UpdateIcon();
+				lock (sperre)
+				{
+					this.modifier = modifier;
+					timer_modifier_timespan = timer_stopwatch.ElapsedMilliseconds;
+					UpdateIcon();
+				}
 			}
 
 
@@ -709,15 +718,18 @@ namespace QuickFinder
 
 				// Identifikation von Modifiern (derzeit: Taste Gedrückt)
 				//
-				if (
-						Shared_Tools.BoolAND(
-							modifier != Modifier.Normal,
-							timer_modifier_timespan + 1000 < timer_stopwatch.ElapsedMilliseconds
-						) == true
-					)
+				lock (sperre)
 				{
-					modifier = Modifier.Normal;
-					UpdateIcon();
+					if (
+							Shared_Tools.BoolAND(
+								modifier != Modifier.Normal,
+								timer_modifier_timespan + 1000 < timer_stopwatch.ElapsedMilliseconds
+							) == true
+						)
+					{
+						modifier = Modifier.Normal;
+						UpdateIcon();
+					}
 				}
 			}
 
