@@ -147,10 +147,8 @@ namespace QuickFinder
 
                             SaveConfig();
                             result = true; //pretend this is okay just in case one of the TXT records does not contain all possible keys, so the config is not overwritten again below
-                            break;
+                            return result;
                         }
-
-                        break;
                     }
                 }
                 catch (Exception)
