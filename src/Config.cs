@@ -291,11 +291,20 @@ namespace QuickFinder
                                                                                                                                 organization: docuware_login_org, userAgent: MainClass.version.UserAgent);
                         }
 
-                        docuware_org_id = serviceConnection.Organizations[0].Id;
-                        DocuWare.Platform.ServerClient.User info      = serviceConnection.Organizations[0].GetUserInfoFromUserInfoRelation().User;
-                        List<DocuWare.Platform.ServerClient.Role>  rols = info.GetRolesFromRolesRelation().Item;
-                        List<DocuWare.Platform.ServerClient.Group> grps = info.GetGroupsFromGroupsRelation().Item;
-                        serviceConnection.Disconnect();
+                        DocuWare.Platform.ServerClient.User info;
+                        List<DocuWare.Platform.ServerClient.Role>  rols;
+                        List<DocuWare.Platform.ServerClient.Group> grps;
+                        try
+                        {
+                            docuware_org_id = serviceConnection.Organizations[0].Id;
+                            info = serviceConnection.Organizations[0].GetUserInfoFromUserInfoRelation().User;
+                            rols = info.GetRolesFromRolesRelation().Item;
+                            grps = info.GetGroupsFromGroupsRelation().Item;
+                        }
+                        finally
+                        {
+                            serviceConnection.Disconnect();
+                        }
 
                         docuware_berechtigungen.Clear();
                         docuware_berechtigungen.Add(new Berechtigung() { berechtigungsart = Berechtigungsart.User, guid = info.Id });
