@@ -117,7 +117,7 @@ namespace QuickFinder
 					profiluebersicht_menuitem.Text = "Profilübersicht";
 					profiluebersicht_menuitem.Image = Properties.Resources.Profilübersicht;
 					profiluebersicht_menuitem.Font = new Font(profiluebersicht_menuitem.Font, System.Drawing.FontStyle.Bold);
-					profiluebersicht_menuitem.Click += profiluebericht_menuitem_Click;
+					profiluebersicht_menuitem.Click += profiluebersicht_menuitem_Click;
 					contextmenu.Items.Add(profiluebersicht_menuitem);
 					contextmenu.Items.Add(new ToolStripSeparator());
 
@@ -323,21 +323,21 @@ namespace QuickFinder
 			private static void contextmenu_Opening(object sender, CancelEventArgs e)
 			{
 				// Liste der Profile holen und sortieren
-				List<QuickFinderProfil> main_profile_liste = Config.quickfinder_profile;
-					main_profile_liste = main_profile_liste.Where(p => (p.suchmodus == QuickFinder_Suchmodus.aufgabenliste_abfragen)).OrderBy(p => p.profilname).ToList();
+				List<QuickFinderProfil> aufgabenlisten = Config.quickfinder_profile;
+					aufgabenlisten = aufgabenlisten.Where(p => (p.suchmodus == QuickFinder_Suchmodus.aufgabenliste_abfragen)).OrderBy(p => p.profilname).ToList();
 
 
 
-				// Teil 1: Aufgabenlisten aufbauen
+				// Aufgabenlisten aufbauen
 				//
 					// Aufgabenlisten-Submenü leeren und neu zusammenbauen
 					aufgabenlisten_menuitem.DropDownItems.Clear();
 
 
 					// "Alle Aufgabenlisten öffnen" ums lunterste Aufgabenlisten-Submenü anhängen
-					if (main_profile_liste.Count > 0)
+					if (aufgabenlisten.Count > 0)
 					{
-						if (main_profile_liste.Count >= 2)
+						if (aufgabenlisten.Count >= 2)
 						{
 							ToolStripMenuItem item = new ToolStripMenuItem();
 							item.Text = "Alle Aufgabenlisten öffnen";
@@ -348,14 +348,14 @@ namespace QuickFinder
 							aufgabenlisten_menuitem.DropDownItems.Add(new ToolStripSeparator());
 						}
 
-						foreach (QuickFinderProfil main_profil in main_profile_liste)
+						foreach (QuickFinderProfil aufgabenliste in aufgabenlisten)
 						{
 							ToolStripMenuItem item = new ToolStripMenuItem();
-							item.Text = main_profil.profilname;
+							item.Text = aufgabenliste.profilname;
 							item.Image = Properties.Resources.Profil;
 							item.Click += standardprofile_menuitem_Click;
 							item.MouseDown += standardprofile_menuitem_MouseDown;
-							item.Tag = main_profil;
+							item.Tag = aufgabenliste;
 							aufgabenlisten_menuitem.DropDownItems.Add(item);
 						}
 					}
@@ -382,16 +382,16 @@ namespace QuickFinder
 			{
 				if ((e.Button == MouseButtons.Left) && (profiluebersicht_menuitem.Enabled == true))
 				{
-					profiluebericht_menuitem_Click(sender, EventArgs.Empty);
+					profiluebersicht_menuitem_Click(sender, EventArgs.Empty);
 				}
 			}
 
 
 
-			private static void profiluebericht_menuitem_Click(object sender, EventArgs e)
+			private static void profiluebersicht_menuitem_Click(object sender, EventArgs e)
 			{
-				Profiluebersicht profiluebericht = new Profiluebersicht(thismenuitem: profiluebersicht_menuitem);
-				profiluebericht.Show();
+				Profiluebersicht profiluebersicht = new Profiluebersicht(thismenuitem: profiluebersicht_menuitem);
+				profiluebersicht.Show();
 			}
 
 
