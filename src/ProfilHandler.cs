@@ -26,9 +26,8 @@ namespace QuickFinder
 		/// </summary>
 		private ProfilHandler(QuickFinderProfil profil)
 		{
-			DocuToolbox.Remoting.Version v = DocuToolbox.Shared.Shared_Tools.GetVersion();
 			this.profil = profil;
-			this.version = v.ToString("V{M}.{m}");
+			this.version = Shared_Tools.GetVersion().ToString("V{M}.{m}");
 		}
 
 
@@ -112,7 +111,7 @@ namespace QuickFinder
 				DWInfo.OrganizationId = Config.docuware_org_id;
 
 				// URL-Parameter zuweisen, Integrationsart
-				DWIntegrationUrlParameters UrlParam = new DWIntegrationUrlParameters((IntegrationType)2);
+				DWIntegrationUrlParameters UrlParam = new DWIntegrationUrlParameters(IntegrationType.ResultList);
 
 				// Name des Profils
 				UrlParam.ViewerWindowName = this.profil.profilname;
@@ -145,9 +144,7 @@ namespace QuickFinder
                         case Feld_Zuweisungsart.DD_MM_YYYY:
 							// Today at midnight, formatted by ToString(IFormatProvider), so the
 							// text includes the time part and is compared with "=".
-							DateTime dt = DateTime.Now;
-							dt = dt.Date;
-							suchtext = dt.ToString(profil.abfrage_in_invariantculture ? CultureInfo.InvariantCulture : CultureInfo.CurrentCulture);
+							suchtext = DateTime.Today.ToString(profil.abfrage_in_invariantculture ? CultureInfo.InvariantCulture : CultureInfo.CurrentCulture);
 							op = Operator.gleich;
                             break;
                         case Feld_Zuweisungsart.SUCHBEGRIFF:
@@ -331,8 +328,7 @@ namespace QuickFinder
 		{
 			// Runs on the caller's thread, which must itself be STA for the clipboard and
 			// selection modes.
-			ProfilHandler instance = new ProfilHandler(profil);
-			instance.Worker();
+			new ProfilHandler(profil).Worker();
 			Shared_Tools.RunGC();
 		}
 
