@@ -243,12 +243,10 @@ namespace QuickFinder
         private static bool SaveProfileToCache()
         {
             bool result = true;
-            var profs = quickfinder_profile;
-
             ProfilesCache cache = new ProfilesCache()
             {
                 org_id = docuware_org_id,
-                profile = profs
+                profile = quickfinder_profile
             };
 
             try
@@ -291,15 +289,15 @@ namespace QuickFinder
                                                                                                                                 organization: docuware_login_org, userAgent: MainClass.version.UserAgent);
                         }
 
-                        DocuWare.Platform.ServerClient.User info;
-                        List<DocuWare.Platform.ServerClient.Role>  rols;
-                        List<DocuWare.Platform.ServerClient.Group> grps;
+                        DocuWare.Platform.ServerClient.User user;
+                        List<DocuWare.Platform.ServerClient.Role>  roles;
+                        List<DocuWare.Platform.ServerClient.Group> groups;
                         try
                         {
                             docuware_org_id = serviceConnection.Organizations[0].Id;
-                            info = serviceConnection.Organizations[0].GetUserInfoFromUserInfoRelation().User;
-                            rols = info.GetRolesFromRolesRelation().Item;
-                            grps = info.GetGroupsFromGroupsRelation().Item;
+                            user = serviceConnection.Organizations[0].GetUserInfoFromUserInfoRelation().User;
+                            roles = user.GetRolesFromRolesRelation().Item;
+                            groups = user.GetGroupsFromGroupsRelation().Item;
                         }
                         finally
                         {
@@ -307,19 +305,19 @@ namespace QuickFinder
                         }
 
                         docuware_berechtigungen.Clear();
-                        docuware_berechtigungen.Add(new Berechtigung() { berechtigungsart = Berechtigungsart.User, guid = info.Id });
-                        foreach (var rol in rols)
+                        docuware_berechtigungen.Add(new Berechtigung() { berechtigungsart = Berechtigungsart.User, guid = user.Id });
+                        foreach (var role in roles)
                         {
-                            if (rol.Active)
+                            if (role.Active)
                             {
-                                docuware_berechtigungen.Add(new Berechtigung() { berechtigungsart = Berechtigungsart.Role, guid = rol.Id });
+                                docuware_berechtigungen.Add(new Berechtigung() { berechtigungsart = Berechtigungsart.Role, guid = role.Id });
                             }
                         }
-                        foreach (var grp in grps)
+                        foreach (var group in groups)
                         {
-                            if (grp.Active)
+                            if (group.Active)
                             {
-                                docuware_berechtigungen.Add(new Berechtigung() { berechtigungsart = Berechtigungsart.Group, guid = grp.Id });
+                                docuware_berechtigungen.Add(new Berechtigung() { berechtigungsart = Berechtigungsart.Group, guid = group.Id });
                             }
                         }
                     }
