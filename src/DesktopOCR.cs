@@ -46,7 +46,7 @@ namespace QuickFinder
 			byte[] bytes = new byte[] { };
 			try
 			{
-				using var m = new Bitmap(SystemInformation.VirtualScreen.Width, SystemInformation.VirtualScreen.Height);
+				using (var m = new Bitmap(SystemInformation.VirtualScreen.Width, SystemInformation.VirtualScreen.Height))
 				{
 					Point p1, p2;
 					using (Graphics gr = Graphics.FromImage(m))
@@ -150,17 +150,17 @@ namespace QuickFinder
 		private void addScreenshotInfos()
 		{
 			Size ps = SystemInformation.PrimaryMonitorSize;
-			int x2 = Math.Abs(SystemInformation.VirtualScreen.X);
-			int y2 = Math.Abs(SystemInformation.VirtualScreen.Y);
-			g.FillRectangle(Brushes.Red, new Rectangle(x2, y2, ps.Width, ocr_border_h));
-			g.FillRectangle(Brushes.Red, new Rectangle(x2, y2 + ps.Height - ocr_border_h, ps.Width, ocr_border_h));
-			g.FillRectangle(Brushes.Red, new Rectangle(x2, y2, ocr_border_w, ps.Height));
-			g.FillRectangle(Brushes.Red, new Rectangle(x2 + ps.Width - ocr_border_w, y2, ocr_border_w, ps.Height));
+			int primary_x = Math.Abs(SystemInformation.VirtualScreen.X);
+			int primary_y = Math.Abs(SystemInformation.VirtualScreen.Y);
+			g.FillRectangle(Brushes.Red, new Rectangle(primary_x, primary_y, ps.Width, ocr_border_h));
+			g.FillRectangle(Brushes.Red, new Rectangle(primary_x, primary_y + ps.Height - ocr_border_h, ps.Width, ocr_border_h));
+			g.FillRectangle(Brushes.Red, new Rectangle(primary_x, primary_y, ocr_border_w, ps.Height));
+			g.FillRectangle(Brushes.Red, new Rectangle(primary_x + ps.Width - ocr_border_w, primary_y, ocr_border_w, ps.Height));
 			SizeF sf = g.MeasureString(titel, font);
-			g.DrawString(titel, font, Brushes.White, x2, y2);
-			g.DrawString(titel, font, Brushes.White, x2, y2 + ps.Height - sf.Height);
-			g.DrawString(titel, font, Brushes.White, x2 + ps.Width - sf.Width, y2);
-			g.DrawString(titel, font, Brushes.White, x2 + ps.Width - sf.Width, y2 + ps.Height - sf.Height);
+			g.DrawString(titel, font, Brushes.White, primary_x, primary_y);
+			g.DrawString(titel, font, Brushes.White, primary_x, primary_y + ps.Height - sf.Height);
+			g.DrawString(titel, font, Brushes.White, primary_x + ps.Width - sf.Width, primary_y);
+			g.DrawString(titel, font, Brushes.White, primary_x + ps.Width - sf.Width, primary_y + ps.Height - sf.Height);
 		}
 
 		private void DesktopOCR_Shown(object sender, EventArgs e)
@@ -198,8 +198,8 @@ namespace QuickFinder
 		private void screenshot_pictureBox_MouseMove(object sender, MouseEventArgs e)
 		{
 			Size ps = SystemInformation.PrimaryMonitorSize;
-			int x2 = Math.Abs(SystemInformation.VirtualScreen.X);
-			int y2 = Math.Abs(SystemInformation.VirtualScreen.Y);
+			int primary_x = Math.Abs(SystemInformation.VirtualScreen.X);
+			int primary_y = Math.Abs(SystemInformation.VirtualScreen.Y);
 			// Coordinates are shown 1-based.
 			string text = "(" + (e.X + 1) + "/" + (e.Y + 1) + ")";
 			if (mouse_down)
@@ -216,8 +216,8 @@ namespace QuickFinder
 			SizeF text_len = g.MeasureString(text, font);
 			// Text is painted straight into the bitmap, so the area of the previous text is first
 			// covered in red.
-			g.FillRectangle(Brushes.Red, (int)(x2 + ps.Width / 2d - last_coords_text_sizef.Width / 2d), y2 + ps.Height - ocr_border_h, last_coords_text_sizef.Width, ocr_border_h);
-			g.DrawString(text, font, Brushes.White, (int)(x2 + ps.Width / 2d - text_len.Width / 2d), y2 + ps.Height - text_len.Height);
+			g.FillRectangle(Brushes.Red, (int)(primary_x + ps.Width / 2d - last_coords_text_sizef.Width / 2d), primary_y + ps.Height - ocr_border_h, last_coords_text_sizef.Width, ocr_border_h);
+			g.DrawString(text, font, Brushes.White, (int)(primary_x + ps.Width / 2d - text_len.Width / 2d), primary_y + ps.Height - text_len.Height);
 			last_coords_text_sizef = text_len;
 			if (mouse_down) rahmen_handler(true);
 			screenshot_pictureBox.Refresh();
