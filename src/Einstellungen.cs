@@ -47,15 +47,15 @@ namespace QuickFinder
 		// Oberfläche/Eingaben
 		private void dwlogin_auth_radioButtons_CheckedChanged(object sender, EventArgs e)
 		{
-			bool au = dwlogin_auth_win_radioButton.Checked;
+			bool use_winauth = dwlogin_auth_win_radioButton.Checked;
 
-			dwlogin_benutzername_textbox.Enabled = !au;
-			dwlogin_password_textbox.Enabled = !au;
-			dwlogin_passphrase_textbox.Enabled = !au;
+			dwlogin_benutzername_textbox.Enabled = !use_winauth;
+			dwlogin_password_textbox.Enabled = !use_winauth;
+			dwlogin_passphrase_textbox.Enabled = !use_winauth;
 
 			// Save writes these empty texts, so switching to Windows login and saving drops the
 			// stored credentials.
-			if (au)
+			if (use_winauth)
 			{
 				dwlogin_benutzername_textbox.Text = "";
 				dwlogin_password_textbox.Text = "";
