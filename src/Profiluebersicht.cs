@@ -92,9 +92,7 @@ namespace QuickFinder
 
 				this.overview_dataGridView.Rows.Add(new object[] { p.profilname, suchmodus, hotkey, "öffnen" });
 
-				// Cells[3] is Oeffnen_Column, the fourth column in AddRange; reordering the
-				// columns breaks this cast and the check in CellContentClick.
-				DataGridViewDisableButtonCell btn = (DataGridViewDisableButtonCell)this.overview_dataGridView.Rows[i].Cells[3];
+				DataGridViewDisableButtonCell btn = (DataGridViewDisableButtonCell)this.overview_dataGridView.Rows[i].Cells[this.Oeffnen_Column.Index];
 				btn.Tag = p;
 				bool berechtigung = true;
 				// Selection profiles cannot be started from here. Their Ctrl+C would go to
@@ -124,7 +122,7 @@ namespace QuickFinder
 		private void overview_dataGridView_CellContentClick(object sender, DataGridViewCellEventArgs e)
 		{
 			// RowIndex < 0 is the header row; only the button column starts a profile.
-			if (e.ColumnIndex == 3 && e.RowIndex >= 0)
+			if (e.ColumnIndex == this.Oeffnen_Column.Index && e.RowIndex >= 0)
 			{
 				DataGridViewDisableButtonCell btn = (DataGridViewDisableButtonCell)this.overview_dataGridView.Rows[e.RowIndex].Cells[e.ColumnIndex];
 				if (btn.Enabled)
